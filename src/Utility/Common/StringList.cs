@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace TrackIt.Utility.Common
+{
+    /// <summary>
+    /// A list of strings.
+    /// </summary>
+    public class StringList : List<string>
+    {
+    }
+}
