@@ -27,6 +27,7 @@ namespace TrackIt.Deployment.Deploy
             TargetDBMS dbms = (TargetDBMS)Enum.Parse(typeof(TargetDBMS), Arguments["DatabaseType"], true);
             string databaseName = Arguments["DatabaseName"];
             DatabaseInfo targetDatabase = new DatabaseInfo(Arguments["DatabaseServerName"], databaseName, dbms);
+            targetDatabase.Suffix = Arguments["EnvironmentSuffix"];
 
             DatabaseCredentials credentials = null;
             if (Arguments.ContainsKey("UseIntegratedSecurity") && bool.Parse(Arguments["UseIntegratedSecurity"]))

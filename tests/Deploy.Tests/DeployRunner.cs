@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using TrackIt.Deployment.Common;
 using TrackIt.Deployment.Deploy;
 using TrackIt.Utility.Common;
@@ -15,6 +16,12 @@ namespace TrackIt.Deployment.Deploy.Tests
     internal static class DeployRunner
     {
         public const string ApplicationName = "Deploy Tests";
+
+        [ModuleInitializer]
+        internal static void UseTheSqlServerStandIn()
+        {
+            Environment.SetEnvironmentVariable("DEPLOY_DB_PROVIDER_FACTORY", "SqlServerStandIn.SqlServerStandInFactory, SqlServerStandIn");
+        }
 
         public static int Run(out string output, params string[] args)
         {

@@ -87,8 +87,35 @@ namespace TrackIt.Deployment.Common
         public void Restore(DeploymentValues deploymentValues, BackupSet backupSet, DatabaseConnectionInfo connectionInfo, bool validateVersion) { throw new NotImplementedException(); }
         public void InstallToDevelopment(DeploymentValues deploymentValues, DirectoryInfo backupSetLocation, DatabaseConnectionInfo connectionInfo) { throw new NotImplementedException(); }
         public void ResetDevelopment(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
-        public void DeleteDatabase(DatabaseConnectionInfo connectionInfo) { throw new NotImplementedException(); }
-        public void MaintainDatabaseIndexes(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
+
+        /// <summary>
+        /// Drops the database.
+        /// </summary>
+        /// <param name="connectionInfo">The database and the credentials to reach it.</param>
+        public void DeleteDatabase(DatabaseConnectionInfo connectionInfo)
+        {
+            new DatabaseExecutor(connectionInfo).DropDatabase();
+            LogUserMessage("Deleted the database {0}{1} on {2}.", connectionInfo.Database.Name, connectionInfo.Database.Suffix, connectionInfo.Database.ServerName);
+        }
+
+        /// <summary>
+        /// Rebuilds the indexes of the system's database, with integrated security.
+        /// </summary>
+        /// <param name="deploymentValues">The values of the system.</param>
+        public void MaintainDatabaseIndexes(DeploymentValues deploymentValues)
+        {
+            DatabaseCredentials credentials = new DatabaseCredentials();
+            credentials.UseIntegratedSecurity = true;
+            new DatabaseExecutor(GetConnectionInfo(deploymentValues, credentials)).RebuildIndexes();
+            LogUserMessage("Rebuilt the indexes of the database {0}{1}.", deploymentValues.DatabaseName, deploymentValues.EnvironmentSuffix);
+        }
+
+        private static DatabaseConnectionInfo GetConnectionInfo(DeploymentValues deploymentValues, DatabaseCredentials credentials)
+        {
+            DatabaseInfo database = new DatabaseInfo(deploymentValues.DatabaseServerName, deploymentValues.DatabaseName, deploymentValues.DatabaseType);
+            database.Suffix = deploymentValues.EnvironmentSuffix;
+            return new DatabaseConnectionInfo(database, credentials);
+        }
 
         private static string GetUpdatePackageName(Version releasedVersion)
         {
