@@ -8,13 +8,6 @@ namespace TrackIt.Deployment.Deploy.Tests
 {
     public class PackagingTests
     {
-        private static void WriteFile(DirectoryInfo folder, string relativePath, string text)
-        {
-            string path = Path.Combine(folder.FullName, relativePath);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-        }
-
         private static string Package(params string[] scripts)
         {
             return string.Concat(scripts.Select(delegate(string script) { return script + Environment.NewLine + "GO" + Environment.NewLine; }));
@@ -24,13 +17,13 @@ namespace TrackIt.Deployment.Deploy.Tests
         public void PackageSqlScriptsWritesInstallAndUpdatePackagesInOrder()
         {
             DirectoryInfo folder = DeployRunner.NewFolder();
-            WriteFile(folder, "src/1.0.0.0/a.sql", "-- 1.0 a");
-            WriteFile(folder, "src/1.1.0.0/b.sql", "-- 1.1 b");
-            WriteFile(folder, "src/1.1.0.0/a.sql", "-- 1.1 a");
-            WriteFile(folder, "src/2.0.0.0/a.sql", "-- 2.0 a");
-            WriteFile(folder, "src/10.0.0.0/a.sql", "-- 10.0 a");
-            WriteFile(folder, "pvi/One.txt", "Server=1.0.0.0");
-            WriteFile(folder, "pvi/Two.txt", "Server=1.1.0.0");
+            TestSystem.WriteFile(folder, "src/1.0.0.0/a.sql", "-- 1.0 a");
+            TestSystem.WriteFile(folder, "src/1.1.0.0/b.sql", "-- 1.1 b");
+            TestSystem.WriteFile(folder, "src/1.1.0.0/a.sql", "-- 1.1 a");
+            TestSystem.WriteFile(folder, "src/2.0.0.0/a.sql", "-- 2.0 a");
+            TestSystem.WriteFile(folder, "src/10.0.0.0/a.sql", "-- 10.0 a");
+            TestSystem.WriteFile(folder, "pvi/One.txt", "Server=1.0.0.0");
+            TestSystem.WriteFile(folder, "pvi/Two.txt", "Server=1.1.0.0");
 
             string output = null;
             int result = DeployRunner.Run(out output, "PackageSqlScripts", "/SourceScriptDirectory:" + folder.FullName + "/src", "/DeploymentLibraryDirectory:" + folder.FullName + "/lib", "/ProductVersionInfoDirectory:" + folder.FullName + "/pvi", "/CurrentVersionString:2.0.0.0");
@@ -48,14 +41,14 @@ namespace TrackIt.Deployment.Deploy.Tests
         public void PackageDeploymentCatalogReplacesThePackage()
         {
             DirectoryInfo folder = DeployRunner.NewFolder();
-            WriteFile(folder, "lib/Server/bin/Server.dll", "server");
-            WriteFile(folder, "lib/Database/Install.sql", "old");
-            WriteFile(folder, "pvi/One.txt", "Server=1.0.0.0");
-            WriteFile(folder, "Version.txt", "Server=2.0.0.0");
+            TestSystem.WriteFile(folder, "lib/Server/bin/Server.dll", "server");
+            TestSystem.WriteFile(folder, "lib/Database/Install.sql", "old");
+            TestSystem.WriteFile(folder, "pvi/One.txt", "Server=1.0.0.0");
+            TestSystem.WriteFile(folder, "Version.txt", "Server=2.0.0.0");
             string[] args = new string[] { "PackageDeploymentCatalog", "/DeploymentCatalogSource:" + folder.FullName + "/lib", "/VersionInfoSourceDirectory:" + folder.FullName + "/pvi", "/CurrentBuildVersionFile:" + folder.FullName + "/Version.txt", "/PackageFileName:" + folder.FullName + "/Catalog.zip" };
             Assert.Equal(0, DeployRunner.Run(args));
             File.Delete(Path.Combine(folder.FullName, "lib/Database/Install.sql"));
-            WriteFile(folder, "lib/Web/Web.dll", "web");
+            TestSystem.WriteFile(folder, "lib/Web/Web.dll", "web");
 
             string output = null;
             Assert.Equal(0, DeployRunner.Run(out output, args));

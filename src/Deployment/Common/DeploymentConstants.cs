@@ -56,15 +56,5 @@ namespace TrackIt.Deployment.Common
         /// The folder of the component backups in a backup set.
         /// </summary>
         public const string ComponentsFolderName = "Components";
-
-        /// <summary>
-        /// The folder of the server that backup sets leave out on request.
-        /// </summary>
-        public const string AttachmentsFolderName = "Attachments";
-
-        /// <summary>
-        /// The password reset folder of a system root.
-        /// </summary>
-        public const string PasswordResetFolderName = "PasswordReset";
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using TrackIt.Deployment.Component;
 using TrackIt.Deployment.Component.BackupRestores;
 using TrackIt.Deployment.Database.Execution;
 using TrackIt.Utility.Common.Logging;
@@ -15,15 +16,12 @@ namespace TrackIt.Deployment.Common
     public class SystemDeployment
     {
         private const string ServerComponentName = "Server";
+        private const string AttachmentsFolderName = "Attachments";
 
         /// <summary>
         /// Writes the database install package, with the scripts of every version up to the
         /// current one, and an update package for each released version below the current one.
         /// </summary>
-        /// <param name="sourceScriptDirectory">The folder of a subfolder of scripts a version.</param>
-        /// <param name="deploymentLibraryDirectory">The folder that the packages go to.</param>
-        /// <param name="productVersionInfoDirectory">The version files of the released versions.</param>
-        /// <param name="currentVersionString">The version being built.</param>
         public void PackageSqlScripts(DirectoryInfo sourceScriptDirectory, DirectoryInfo deploymentLibraryDirectory, DirectoryInfo productVersionInfoDirectory, string currentVersionString)
         {
             Version currentVersion = new Version(currentVersionString);
@@ -52,10 +50,6 @@ namespace TrackIt.Deployment.Common
         /// Replaces the package with a zip of the catalog source, the released versions' files and
         /// the current build's Version.txt.
         /// </summary>
-        /// <param name="deploymentCatalogSource">The folder of the catalog's files.</param>
-        /// <param name="versionInfoSourceDirectory">The version files of the released versions.</param>
-        /// <param name="currentBuildVersionFile">The version file of this build.</param>
-        /// <param name="packageFile">The package to write.</param>
         public void PackageDeploymentCatalog(DirectoryInfo deploymentCatalogSource, DirectoryInfo versionInfoSourceDirectory, FileInfo currentBuildVersionFile, FileInfo packageFile)
         {
             packageFile.Delete();
@@ -77,21 +71,195 @@ namespace TrackIt.Deployment.Common
             LogUserMessage("Wrote the deployment catalog package {0}.", packageFile.FullName);
         }
 
-        public void InstallServer(DeploymentValues deploymentValues, DatabaseCredentials credentials, string administratorUserName, string administratorPassword, string administratorLicenseType) { throw new NotImplementedException(); }
-        public void InstallWeb(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
-        public bool IsValidForUpdate(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
-        public void UpdateServer(DeploymentValues deploymentValues, DatabaseCredentials credentials) { throw new NotImplementedException(); }
-        public void UpdateWeb(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
-        public void Uninstall(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
-        public void Backup(DeploymentValues deploymentValues, DirectoryInfo destination, BackupOption backupOption, ComponentBackupOptions componentBackupOptions, DatabaseBackupOption databaseBackupOption, DatabaseCredentials credentials) { throw new NotImplementedException(); }
-        public void Restore(DeploymentValues deploymentValues, BackupSet backupSet, DatabaseConnectionInfo connectionInfo, bool validateVersion) { throw new NotImplementedException(); }
-        public void InstallToDevelopment(DeploymentValues deploymentValues, DirectoryInfo backupSetLocation, DatabaseConnectionInfo connectionInfo) { throw new NotImplementedException(); }
-        public void ResetDevelopment(DeploymentValues deploymentValues) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Extracts the server component, creates the database and runs the install package on it
+        /// with the administrator as parameters.
+        /// </summary>
+        public void InstallServer(DeploymentValues deploymentValues, DatabaseCredentials credentials, string administratorUserName, string administratorPassword, string administratorLicenseType)
+        {
+            DatabaseExecutor executor = new DatabaseExecutor(GetConnectionInfo(deploymentValues, credentials));
+            executor.CreateDatabase();
+            LogUserMessage("Created the database {0}{1}.", deploymentValues.DatabaseName, deploymentValues.EnvironmentSuffix);
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            parameters.Add("@AdministratorUserName", administratorUserName);
+            parameters.Add("@AdministratorPassword", administratorPassword);
+            parameters.Add("@AdministratorLicenseType", administratorLicenseType);
+            DeployComponent(deploymentValues, DeployableComponent.Server, executor, DeploymentConstants.DatabaseInstallPackageName, parameters);
+        }
+
+        /// <summary>
+        /// Extracts the web component.
+        /// </summary>
+        public void InstallWeb(DeploymentValues deploymentValues)
+        {
+            DeployComponent(deploymentValues, DeployableComponent.Web, null, null, null);
+        }
+
+        /// <summary>
+        /// Whether each installed component that the catalog holds is at the catalog's version or
+        /// at a released version that the catalog can update.
+        /// </summary>
+        public bool IsValidForUpdate(DeploymentValues deploymentValues)
+        {
+            FileInfo versionFile = GetVersionFile(deploymentValues);
+            bool isValid = versionFile.Exists;
+            if (!isValid)
+            {
+                LogUserMessage("The system has no version file {0}.", versionFile.FullName);
+            }
+
+            Dictionary<string, Version> installedVersions = VersionFile.Read(versionFile);
+            using (ZipArchive catalog = ZipFile.OpenRead(deploymentValues.DeploymentCatalogPackageFile.FullName))
+            {
+                foreach (KeyValuePair<string, Version> catalogVersion in ReadVersions(catalog.GetEntry(DeploymentConstants.VersionFileName)))
+                {
+                    Version installedVersion = null;
+                    if (installedVersions.TryGetValue(catalogVersion.Key, out installedVersion) && installedVersion != catalogVersion.Value && !IsReleasedVersion(catalog, catalogVersion.Key, installedVersion))
+                    {
+                        LogUserMessage("The {0} component at version {1} cannot be updated to {2}.", catalogVersion.Key, installedVersion, catalogVersion.Value);
+                        isValid = false;
+                    }
+                }
+            }
+
+            return isValid;
+        }
+
+        /// <summary>
+        /// Extracts the server component and runs the catalog's update package for the installed
+        /// version, when it has one.
+        /// </summary>
+        public void UpdateServer(DeploymentValues deploymentValues, DatabaseCredentials credentials)
+        {
+            if (!IsValidForUpdate(deploymentValues))
+            {
+                throw new InvalidOperationException("The system is not valid for this update.");
+            }
+
+            Version installedVersion = null;
+            VersionFile.Read(GetVersionFile(deploymentValues)).TryGetValue(ServerComponentName, out installedVersion);
+            DeployComponent(deploymentValues, DeployableComponent.Server, new DatabaseExecutor(GetConnectionInfo(deploymentValues, credentials)), GetUpdatePackageName(installedVersion), new Dictionary<string, object>());
+        }
+
+        /// <summary>
+        /// Extracts the web component.
+        /// </summary>
+        public void UpdateWeb(DeploymentValues deploymentValues)
+        {
+            DeployComponent(deploymentValues, DeployableComponent.Web, null, null, null);
+        }
+
+        /// <summary>
+        /// Removes the catalog's components from the system's version file. Their files and the
+        /// database stay.
+        /// </summary>
+        public void Uninstall(DeploymentValues deploymentValues)
+        {
+            FileInfo versionFile = GetVersionFile(deploymentValues);
+            Dictionary<string, Version> versions = VersionFile.Read(versionFile);
+            using (ZipArchive catalog = ZipFile.OpenRead(deploymentValues.DeploymentCatalogPackageFile.FullName))
+            {
+                foreach (string component in ReadVersions(catalog.GetEntry(DeploymentConstants.VersionFileName)).Keys)
+                {
+                    versions.Remove(component);
+                    LogUserMessage("Uninstalled the {0} component.", component);
+                }
+            }
+
+            VersionFile.Write(versionFile, versions);
+        }
+
+        /// <summary>
+        /// Copies the system's version file to the destination, then backs up the database, the
+        /// catalog's component folders, or both.
+        /// </summary>
+        public void Backup(DeploymentValues deploymentValues, DirectoryInfo destination, BackupOption backupOption, ComponentBackupOptions componentBackupOptions, DatabaseBackupOption databaseBackupOption, DatabaseCredentials credentials)
+        {
+            destination.Create();
+            File.Copy(GetVersionFile(deploymentValues).FullName, Path.Combine(destination.FullName, DeploymentConstants.VersionFileName), true);
+            if (backupOption != BackupOption.Components)
+            {
+                DatabaseExecutor executor = new DatabaseExecutor(GetConnectionInfo(deploymentValues, credentials));
+                executor.BackupDatabase(Path.Combine(destination.FullName, DeploymentConstants.DatabaseBackupFileName));
+                if (databaseBackupOption == DatabaseBackupOption.Full)
+                {
+                    executor.BackupLog(Path.Combine(destination.FullName, DeploymentConstants.TransactionLogBackupFileName));
+                }
+
+                LogUserMessage("Backed up the database {0}{1} to {2}.", deploymentValues.DatabaseName, deploymentValues.EnvironmentSuffix, destination.FullName);
+            }
+
+            if (backupOption != BackupOption.Database)
+            {
+                using (ZipArchive catalog = ZipFile.OpenRead(deploymentValues.DeploymentCatalogPackageFile.FullName))
+                {
+                    foreach (string component in ReadVersions(catalog.GetEntry(DeploymentConstants.VersionFileName)).Keys)
+                    {
+                        Enum componentBackupOption = null;
+                        componentBackupOptions.TryGetValue((DeployableComponent)Enum.Parse(typeof(DeployableComponent), component), out componentBackupOption);
+                        string excludedFolderName = ServerBackupOption.ExcludeAttachments.Equals(componentBackupOption) ? AttachmentsFolderName : null;
+                        CopyDirectory(new DirectoryInfo(Path.Combine(deploymentValues.SystemRoot.FullName, component)), new DirectoryInfo(Path.Combine(destination.FullName, DeploymentConstants.ComponentsFolderName, component)), excludedFolderName);
+                        LogUserMessage("Backed up the {0} component to {1}.", component, destination.FullName);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies the backed-up components over the system's and, given a database to restore to,
+        /// restores the database backup into it and points the values at it.
+        /// </summary>
+        public void Restore(DeploymentValues deploymentValues, BackupSet backupSet, DatabaseConnectionInfo connectionInfo, bool validateVersion)
+        {
+            Dictionary<string, Version> systemVersions = VersionFile.Read(GetVersionFile(deploymentValues));
+            bool sameVersions = backupSet.Versions.Count == systemVersions.Count;
+            foreach (KeyValuePair<string, Version> version in backupSet.Versions)
+            {
+                Version systemVersion = null;
+                sameVersions = sameVersions && systemVersions.TryGetValue(version.Key, out systemVersion) && systemVersion == version.Value;
+            }
+
+            if (validateVersion && !sameVersions)
+            {
+                throw new InvalidOperationException("The versions of the backup set differ from the versions of the system.");
+            }
+
+            DirectoryInfo components = new DirectoryInfo(Path.Combine(backupSet.Location.FullName, DeploymentConstants.ComponentsFolderName));
+            if (components.Exists)
+            {
+                foreach (DirectoryInfo component in components.GetDirectories())
+                {
+                    CopyDirectory(component, new DirectoryInfo(Path.Combine(deploymentValues.SystemRoot.FullName, component.Name)), null);
+                    LogUserMessage("Restored the {0} component.", component.Name);
+                }
+            }
+
+            if (connectionInfo != null)
+            {
+                RestoreDatabase(deploymentValues, backupSet.Location, connectionInfo);
+            }
+        }
+
+        /// <summary>
+        /// Restores the backup set's database into the development database and points the values
+        /// at it.
+        /// </summary>
+        public void InstallToDevelopment(DeploymentValues deploymentValues, DirectoryInfo backupSetLocation, DatabaseConnectionInfo connectionInfo)
+        {
+            RestoreDatabase(deploymentValues, backupSetLocation, connectionInfo);
+        }
+
+        /// <summary>
+        /// Saves the deployment values to the system's configs again.
+        /// </summary>
+        public void ResetDevelopment(DeploymentValues deploymentValues)
+        {
+            SaveConfigurations(deploymentValues);
+        }
 
         /// <summary>
         /// Drops the database.
         /// </summary>
-        /// <param name="connectionInfo">The database and the credentials to reach it.</param>
         public void DeleteDatabase(DatabaseConnectionInfo connectionInfo)
         {
             new DatabaseExecutor(connectionInfo).DropDatabase();
@@ -101,7 +269,6 @@ namespace TrackIt.Deployment.Common
         /// <summary>
         /// Rebuilds the indexes of the system's database, with integrated security.
         /// </summary>
-        /// <param name="deploymentValues">The values of the system.</param>
         public void MaintainDatabaseIndexes(DeploymentValues deploymentValues)
         {
             DatabaseCredentials credentials = new DatabaseCredentials();
@@ -117,14 +284,133 @@ namespace TrackIt.Deployment.Common
             return new DatabaseConnectionInfo(database, credentials);
         }
 
+        private static void CopyDirectory(DirectoryInfo source, DirectoryInfo target, string excludedFolderName)
+        {
+            target.Create();
+            foreach (FileInfo file in source.GetFiles())
+            {
+                file.CopyTo(Path.Combine(target.FullName, file.Name), true);
+            }
+
+            foreach (DirectoryInfo folder in source.GetDirectories())
+            {
+                if (folder.Name != excludedFolderName)
+                {
+                    CopyDirectory(folder, new DirectoryInfo(Path.Combine(target.FullName, folder.Name)), null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Extracts a component from the catalog into the system root, runs a database package of
+        /// the catalog when it has it, sets the component's version and saves the configs.
+        /// </summary>
+        private static void DeployComponent(DeploymentValues deploymentValues, DeployableComponent component, DatabaseExecutor executor, string databasePackageName, Dictionary<string, object> parameters)
+        {
+            FileInfo versionFile = GetVersionFile(deploymentValues);
+            Dictionary<string, Version> versions = VersionFile.Read(versionFile);
+            using (ZipArchive catalog = ZipFile.OpenRead(deploymentValues.DeploymentCatalogPackageFile.FullName))
+            {
+                foreach (ZipArchiveEntry entry in catalog.Entries)
+                {
+                    if (entry.FullName.StartsWith(component + "/") && entry.Name.Length > 0)
+                    {
+                        string path = Path.Combine(deploymentValues.SystemRoot.FullName, entry.FullName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        entry.ExtractToFile(path, true);
+                    }
+                }
+
+                LogUserMessage("Extracted the {0} component into {1}.", component, deploymentValues.SystemRoot.FullName);
+                ZipArchiveEntry databasePackage = databasePackageName == null ? null : catalog.GetEntry(databasePackageName);
+                if (databasePackage != null)
+                {
+                    executor.ExecutePackage(ReadEntry(databasePackage), parameters);
+                    LogUserMessage("Ran the SQL package {0}.", databasePackageName);
+                }
+
+                versions[component.ToString()] = ReadVersions(catalog.GetEntry(DeploymentConstants.VersionFileName))[component.ToString()];
+            }
+
+            VersionFile.Write(versionFile, versions);
+            SaveConfigurations(deploymentValues);
+        }
+
         private static string GetUpdatePackageName(Version releasedVersion)
         {
             return string.Format("{0}/{1}.sql", DeploymentConstants.DatabaseUpdateFolderName, releasedVersion);
         }
 
+        private static FileInfo GetVersionFile(DeploymentValues deploymentValues)
+        {
+            return new FileInfo(Path.Combine(deploymentValues.SystemRoot.FullName, DeploymentConstants.VersionFileName));
+        }
+
+        private static bool IsReleasedVersion(ZipArchive catalog, string component, Version version)
+        {
+            bool isReleased = false;
+            foreach (ZipArchiveEntry entry in catalog.Entries)
+            {
+                Version releasedVersion = null;
+                if (entry.FullName.StartsWith(DeploymentConstants.ProductVersionInfoFolderName + "/") && ReadVersions(entry).TryGetValue(component, out releasedVersion))
+                {
+                    isReleased = isReleased || releasedVersion == version;
+                }
+            }
+
+            return isReleased;
+        }
+
         private static void LogUserMessage(string format, params object[] args)
         {
             Log.Write(DeploymentConstants.UserMessageLoggingCategory, format, args);
+        }
+
+        private static string ReadEntry(ZipArchiveEntry entry)
+        {
+            using (StreamReader reader = new StreamReader(entry.Open()))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        private static Dictionary<string, Version> ReadVersions(ZipArchiveEntry entry)
+        {
+            return VersionFile.Parse(ReadEntry(entry));
+        }
+
+        /// <summary>
+        /// Restores the backup set's database into the connection's database and points the
+        /// values at it.
+        /// </summary>
+        private static void RestoreDatabase(DeploymentValues deploymentValues, DirectoryInfo backupSetLocation, DatabaseConnectionInfo connectionInfo)
+        {
+            new DatabaseExecutor(connectionInfo).RestoreDatabase(Path.Combine(backupSetLocation.FullName, DeploymentConstants.DatabaseBackupFileName));
+            LogUserMessage("Restored the database {0}{1} on {2}.", connectionInfo.Database.Name, connectionInfo.Database.Suffix, connectionInfo.Database.ServerName);
+            deploymentValues.DatabaseType = connectionInfo.Database.DBMS;
+            deploymentValues.DatabaseServerName = connectionInfo.Database.ServerName;
+            deploymentValues.DatabaseName = connectionInfo.Database.Name;
+            deploymentValues.EnvironmentSuffix = connectionInfo.Database.Suffix;
+            SaveConfigurations(deploymentValues);
+        }
+
+        /// <summary>
+        /// Saves the values to DeploymentValues.config and to the config of each component whose
+        /// folder exists.
+        /// </summary>
+        private static void SaveConfigurations(DeploymentValues deploymentValues)
+        {
+            deploymentValues.Save(new FileInfo(Path.Combine(deploymentValues.SystemRoot.FullName, DeploymentConstants.DeploymentValuesFileName)));
+            foreach (DeployableComponent component in Enum.GetValues(typeof(DeployableComponent)))
+            {
+                DirectoryInfo componentFolder = new DirectoryInfo(Path.Combine(deploymentValues.SystemRoot.FullName, component.ToString()));
+                if (componentFolder.Exists)
+                {
+                    deploymentValues.Save(new FileInfo(Path.Combine(componentFolder.FullName, component + ".config")));
+                }
+            }
+
+            LogUserMessage("Saved the deployment values of {0}.", deploymentValues.SystemRoot.FullName);
         }
 
         /// <summary>
