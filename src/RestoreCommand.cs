@@ -71,6 +71,7 @@ namespace TrackIt.Deployment.Deploy
                     throw new InvalidOperationException("DatabaseName must be specified when restoring a database.");
                 }
                 DatabaseInfo databaseServerInfo = new DatabaseInfo(Arguments["DatabaseServerName"], Arguments["DatabaseName"], targetDBMS);
+                databaseServerInfo.Suffix = Arguments["EnvironmentSuffix"];
 
                 DatabaseCredentials adminCredentials = null;
 

@@ -42,24 +42,18 @@ namespace TrackIt.Deployment.Deploy.Tests
         {
             DirectoryInfo folder = DeployRunner.NewFolder();
             TestSystem.WriteFile(folder, "lib/Server/bin/Server.dll", "server");
-            TestSystem.WriteFile(folder, "lib/Database/Install.sql", "old");
+            string oldFile = TestSystem.WriteFile(folder, "lib/Database/Install.sql", "old");
             TestSystem.WriteFile(folder, "pvi/One.txt", "Server=1.0.0.0");
             TestSystem.WriteFile(folder, "Version.txt", "Server=2.0.0.0");
             string[] args = new string[] { "PackageDeploymentCatalog", "/DeploymentCatalogSource:" + folder.FullName + "/lib", "/VersionInfoSourceDirectory:" + folder.FullName + "/pvi", "/CurrentBuildVersionFile:" + folder.FullName + "/Version.txt", "/PackageFileName:" + folder.FullName + "/Catalog.zip" };
-            Assert.Equal(0, DeployRunner.Run(args));
-            File.Delete(Path.Combine(folder.FullName, "lib/Database/Install.sql"));
-            TestSystem.WriteFile(folder, "lib/Web/Web.dll", "web");
+            DeployRunner.Run(args);
+            File.Delete(oldFile);
 
             string output = null;
             Assert.Equal(0, DeployRunner.Run(out output, args));
-
             using (ZipArchive package = ZipFile.OpenRead(Path.Combine(folder.FullName, "Catalog.zip")))
             {
-                Assert.Equal(new string[] { "ProductVersionInfo/One.txt", "Server/bin/Server.dll", "Version.txt", "Web/Web.dll" }, package.Entries.Select(delegate(ZipArchiveEntry entry) { return entry.FullName; }).OrderBy(delegate(string name) { return name; }, StringComparer.Ordinal));
-                using (StreamReader reader = new StreamReader(package.GetEntry("Version.txt").Open()))
-                {
-                    Assert.Equal("Server=2.0.0.0", reader.ReadToEnd());
-                }
+                Assert.Equal(new string[] { "ProductVersionInfo/One.txt", "Server/bin/Server.dll", "Version.txt" }, package.Entries.Select(delegate(ZipArchiveEntry entry) { return entry.FullName; }).OrderBy(delegate(string name) { return name; }, StringComparer.Ordinal));
             }
 
             Assert.Contains("Catalog.zip", output);

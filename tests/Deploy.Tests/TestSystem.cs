@@ -10,8 +10,6 @@ namespace TrackIt.Deployment.Deploy.Tests
     /// </summary>
     internal static class TestSystem
     {
-        public const string InstallScript = "CREATE TABLE Users (Name TEXT, Password TEXT, LicenseType TEXT);\nINSERT INTO Users VALUES (@AdministratorUserName, @AdministratorPassword, @AdministratorLicenseType);";
-
         public static string WriteFile(DirectoryInfo folder, string relativePath, string text)
         {
             string path = Path.Combine(folder.FullName, relativePath);
@@ -20,14 +18,10 @@ namespace TrackIt.Deployment.Deploy.Tests
             return path;
         }
 
-        /// <summary>
-        /// Packages a catalog of the version whose update packages start at the released versions.
-        /// Version 2.0.0.0 adds the Tickets table.
-        /// </summary>
         public static string BuildCatalog(string version, params string[] releasedVersions)
         {
             DirectoryInfo folder = DeployRunner.NewFolder();
-            WriteFile(folder, "src/1.0.0.0/1.sql", InstallScript);
+            WriteFile(folder, "src/1.0.0.0/1.sql", "CREATE TABLE Users (Name TEXT, Password TEXT, LicenseType TEXT);\nINSERT INTO Users VALUES (@AdministratorUserName, @AdministratorPassword, @AdministratorLicenseType);");
             WriteFile(folder, "src/2.0.0.0/1.sql", "CREATE TABLE Tickets (Title TEXT);");
             WriteFile(folder, "lib/Server/Server.dll", "server " + version);
             WriteFile(folder, "lib/Web/Web.dll", "web " + version);
@@ -44,9 +38,7 @@ namespace TrackIt.Deployment.Deploy.Tests
             return Path.Combine(folder.FullName, "Catalog.zip");
         }
 
-        /// <summary>
-        /// Installs the server, into database Main_1 on a new server, and the web component.
-        /// </summary>
+        // Installs the server, into database Main_1 on a new server, and the web component.
         public static DirectoryInfo Install(string catalog, out string serverName)
         {
             DirectoryInfo systemRoot = DeployRunner.NewFolder();
@@ -56,9 +48,6 @@ namespace TrackIt.Deployment.Deploy.Tests
             return result == 0 ? systemRoot : null;
         }
 
-        /// <summary>
-        /// Runs a statement on a stand-in database and returns the first value.
-        /// </summary>
         public static object Query(string serverName, string databaseName, string sql)
         {
             using (DbConnection connection = SqlServerStandInFactory.Instance.CreateConnection())

@@ -195,11 +195,14 @@ namespace TrackIt.Deployment.Common
                 {
                     foreach (string component in ReadVersions(catalog.GetEntry(DeploymentConstants.VersionFileName)).Keys)
                     {
+                        DirectoryInfo componentFolder = new DirectoryInfo(Path.Combine(deploymentValues.SystemRoot.FullName, component));
                         Enum componentBackupOption = null;
                         componentBackupOptions.TryGetValue((DeployableComponent)Enum.Parse(typeof(DeployableComponent), component), out componentBackupOption);
-                        string excludedFolderName = ServerBackupOption.ExcludeAttachments.Equals(componentBackupOption) ? AttachmentsFolderName : null;
-                        CopyDirectory(new DirectoryInfo(Path.Combine(deploymentValues.SystemRoot.FullName, component)), new DirectoryInfo(Path.Combine(destination.FullName, DeploymentConstants.ComponentsFolderName, component)), excludedFolderName);
-                        LogUserMessage("Backed up the {0} component to {1}.", component, destination.FullName);
+                        if (componentFolder.Exists)
+                        {
+                            CopyDirectory(componentFolder, new DirectoryInfo(Path.Combine(destination.FullName, DeploymentConstants.ComponentsFolderName, component)), ServerBackupOption.ExcludeAttachments.Equals(componentBackupOption) ? AttachmentsFolderName : null);
+                            LogUserMessage("Backed up the {0} component to {1}.", component, destination.FullName);
+                        }
                     }
                 }
             }

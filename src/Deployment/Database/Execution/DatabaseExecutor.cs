@@ -57,7 +57,6 @@ namespace TrackIt.Deployment.Database.Execution
         /// <summary>
         /// Backs up the database to a file.
         /// </summary>
-        /// <param name="path">The backup file.</param>
         public void BackupDatabase(string path)
         {
             ExecuteOnMaster("BACKUP DATABASE " + QuotedDatabaseName + " TO DISK = @Path WITH INIT", path);
@@ -66,7 +65,6 @@ namespace TrackIt.Deployment.Database.Execution
         /// <summary>
         /// Backs up the transaction log of the database to a file.
         /// </summary>
-        /// <param name="path">The backup file.</param>
         public void BackupLog(string path)
         {
             ExecuteOnMaster("BACKUP LOG " + QuotedDatabaseName + " TO DISK = @Path WITH INIT", path);
@@ -75,7 +73,6 @@ namespace TrackIt.Deployment.Database.Execution
         /// <summary>
         /// Restores the database from a backup file, replacing it when it exists.
         /// </summary>
-        /// <param name="path">The backup file.</param>
         public void RestoreDatabase(string path)
         {
             ExecuteOnMaster("RESTORE DATABASE " + QuotedDatabaseName + " FROM DISK = @Path WITH REPLACE", path);
@@ -92,8 +89,6 @@ namespace TrackIt.Deployment.Database.Execution
         /// <summary>
         /// Runs a SQL package on the database, batch by batch, each with the parameters.
         /// </summary>
-        /// <param name="package">The SQL, its batches split at lines that are only GO.</param>
-        /// <param name="parameters">The values by parameter name.</param>
         public void ExecutePackage(string package, Dictionary<string, object> parameters)
         {
             using (DbConnection connection = OpenConnection(DatabaseName))
