@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using TrackIt.Deployment.Common;
-using TrackIt.Deployment.Deploy;
 using TrackIt.Utility.Common;
 using Xunit;
 

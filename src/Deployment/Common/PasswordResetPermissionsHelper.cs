@@ -17,9 +17,10 @@ namespace TrackIt.Deployment.Common
         public static bool ShouldAttemptRepair(DirectoryInfo systemRoot)
         {
             DirectoryInfo folder = new DirectoryInfo(Path.Combine(systemRoot.FullName, PasswordResetFolderName));
-            bool shouldAttemptRepair = folder.Exists && folder.Attributes.HasFlag(FileAttributes.ReadOnly);
+            bool shouldAttemptRepair = false;
             if (folder.Exists)
             {
+                shouldAttemptRepair = folder.Attributes.HasFlag(FileAttributes.ReadOnly);
                 foreach (FileInfo file in folder.GetFiles())
                 {
                     shouldAttemptRepair = shouldAttemptRepair || file.IsReadOnly;
