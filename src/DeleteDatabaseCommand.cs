@@ -21,6 +21,7 @@ namespace TrackIt.Deployment.Deploy
         /// Targets the named database on the named server. Integrated security is used only when
         /// the argument is present and true; otherwise the optional admin user name and password
         /// are used, and they may be absent.
+        /// The EnvironmentSuffix, when given, follows the database name.
         /// </summary>
         private DatabaseConnectionInfo GetAdministrativeDatabaseConnectionInfo()
         {
