@@ -26,8 +26,7 @@ namespace TrackIt.Deployment.Deploy
         private DatabaseConnectionInfo GetAdministrativeDatabaseConnectionInfo()
         {
             TargetDBMS dbms = (TargetDBMS)Enum.Parse(typeof(TargetDBMS), Arguments["DatabaseType"], true);
-            string databaseName = Arguments["DatabaseName"];
-            DatabaseInfo targetDatabase = new DatabaseInfo(Arguments["DatabaseServerName"], databaseName, dbms);
+            DatabaseInfo targetDatabase = new DatabaseInfo(Arguments["DatabaseServerName"], Arguments["DatabaseName"], dbms);
             targetDatabase.Suffix = Arguments["EnvironmentSuffix"];
 
             DatabaseCredentials credentials = null;

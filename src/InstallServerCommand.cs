@@ -41,9 +41,7 @@ namespace TrackIt.Deployment.Deploy
             // deployment values.
             get
             {
-                string unencryptedPassword = Arguments[DomainAdminPasswordKey];
-                string encryptedData = ComponentEncryption.EncryptData(unencryptedPassword);
-                return encryptedData;
+                return ComponentEncryption.EncryptData(Arguments[DomainAdminPasswordKey]);
             }
         }
 

@@ -99,9 +99,7 @@ namespace TrackIt.Deployment.Deploy
                     adminCredentials.UseIntegratedSecurity = false;
                 }
 
-                DatabaseConnectionInfo restoreToDBConnectionInfo = new DatabaseConnectionInfo(databaseServerInfo, adminCredentials);
-
-                return restoreToDBConnectionInfo;
+                return new DatabaseConnectionInfo(databaseServerInfo, adminCredentials);
             }
         }
         #endregion
