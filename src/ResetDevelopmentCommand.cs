@@ -23,8 +23,6 @@ namespace TrackIt.Deployment.Deploy
 
         protected override int ExecuteCore()
         {
-            int exitValue = 0;
-
             DeploymentValues deploymentValues = DeploymentValues.Build(new DirectoryInfo(Arguments["SystemRoot"]));
 
             SystemDeployment system = new SystemDeployment();
@@ -32,7 +30,7 @@ namespace TrackIt.Deployment.Deploy
 
             // Always 0. Any failure from DeploymentValues.Build or ResetDevelopment surfaces as an
             // exception, not as a nonzero exit code.
-            return exitValue;
+            return 0;
         }
     }
 }

@@ -118,9 +118,6 @@ namespace TrackIt.Deployment.Deploy
                 PasswordResetPermissionsHelper.Repair(systemRoot);
             }
 
-            // This stays 0, and failures surface as exceptions.
-            int exitValue = 0;
-
             DeploymentValues deploymentValues = DeploymentValues.Build(systemRoot);
 
             SystemDeployment system = new SystemDeployment();
@@ -148,7 +145,8 @@ namespace TrackIt.Deployment.Deploy
                 //This handles when a client tech is restoring the DB.
                 system.Restore(deploymentValues, backup, null, validateVersion);
             }
-            return exitValue;
+            // Always 0, and failures surface as exceptions.
+            return 0;
         }
 
         /// <summary>
