@@ -84,9 +84,9 @@ namespace TrackIt.Deployment.Deploy
                 // IndexOf returns -1 and Remove throws.
                 string backupCommandName = backupType.Name.Remove(backupType.Name.IndexOf("Command"));
                 string commandName = null;
-                // string.Equals is ordinal and case-sensitive, so only an exact "Backup" under key
-                // "1" switches the log file.
-                if (TryGetCommandName("1", out commandName) && commandName.Equals(backupCommandName))
+                // string.Equals is ordinal and case-sensitive, so only an exact "Backup" as the
+                // command name switches the log file.
+                if (TryGetCommandName(CommandNameKey, out commandName) && commandName.Equals(backupCommandName))
                 {
                     // Changes a clone and reinitializes logging with it, rather than editing the
                     // active configuration object.

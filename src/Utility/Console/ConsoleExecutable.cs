@@ -11,7 +11,7 @@ namespace TrackIt.Utility.Console
     public abstract class ConsoleExecutable
     {
         private const string CommandSuffix = "Command";
-        private const string CommandNameKey = "1";
+        protected const string CommandNameKey = "1";
         private readonly string applicationName;
         private readonly StringList consoleCategories = new StringList();
 
