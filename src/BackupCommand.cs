@@ -104,10 +104,7 @@ namespace TrackIt.Deployment.Deploy
         /// </summary>
         protected override bool IsValidCore(out string errorMessage)
         {
-            bool isValid = true;
-            errorMessage = null;
-
-            isValid = DoesSystemRootExist(out errorMessage);
+            bool isValid = DoesSystemRootExist(out errorMessage);
 
             if (isValid && Arguments.ContainsKey("DeploymentCatalogPackageFile"))
             {
@@ -119,11 +116,10 @@ namespace TrackIt.Deployment.Deploy
 
         private bool DoesDeploymentCatalogFileExist(out string errorMessage)
         {
-            bool isValid = false;
             errorMessage = null;
 
             string fileName = Arguments["DeploymentCatalogPackageFile"];
-            isValid = File.Exists(fileName);
+            bool isValid = File.Exists(fileName);
 
             if (!isValid)
             {
@@ -135,11 +131,10 @@ namespace TrackIt.Deployment.Deploy
 
         private bool DoesSystemRootExist(out string errorMessage)
         {
-            bool isValid = false;
             errorMessage = null;
 
             string folder = Arguments["SystemRoot"];
-            isValid = Directory.Exists(folder);
+            bool isValid = Directory.Exists(folder);
 
             if (!isValid)
             {

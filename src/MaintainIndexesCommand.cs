@@ -26,8 +26,7 @@ namespace TrackIt.Deployment.Deploy
         /// </summary>
         protected override int ExecuteCore()
         {
-            string systemRoot = Arguments["SystemRoot"];
-            DeploymentValues deploymentValues = DeploymentValues.Build(new DirectoryInfo(systemRoot));
+            DeploymentValues deploymentValues = DeploymentValues.Build(new DirectoryInfo(Arguments["SystemRoot"]));
 
             SystemDeployment systemDeployment = new SystemDeployment();
             systemDeployment.MaintainDatabaseIndexes(deploymentValues);

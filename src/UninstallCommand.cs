@@ -28,8 +28,7 @@ namespace TrackIt.Deployment.Deploy
         /// </summary>
         protected override int ExecuteCore()
         {
-            string rootFolder = Arguments["SystemRoot"];
-            DeploymentValues deploymentValues = DeploymentValues.Build(new DirectoryInfo(rootFolder));
+            DeploymentValues deploymentValues = DeploymentValues.Build(new DirectoryInfo(Arguments["SystemRoot"]));
             if (Arguments.ContainsKey("DeploymentCatalogPackageFile"))
             {
                 deploymentValues.DeploymentCatalogPackageFile = new FileInfo(Arguments["DeploymentCatalogPackageFile"]);

@@ -44,9 +44,7 @@ namespace TrackIt.Deployment.Deploy
             }
 
             SystemDeployment systemDeployment = new SystemDeployment();
-            bool isValidForUpdate = systemDeployment.IsValidForUpdate(deploymentValues);
-
-            if (isValidForUpdate)
+            if (systemDeployment.IsValidForUpdate(deploymentValues))
             {
                 result = 0;
             }
